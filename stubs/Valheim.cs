@@ -273,11 +273,6 @@ public class InventoryGui : MonoBehaviour
         UpdateCraftingPanel(false);
     }
 
-    public void Hide()
-    {
-        m_visible = false;
-    }
-
     public void UpdateCraftingPanel(bool focusView = false)
     {
         // The local player knows every recipe that makes an item.
