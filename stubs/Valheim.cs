@@ -273,7 +273,7 @@ public class InventoryGui : MonoBehaviour
         UpdateCraftingPanel(false);
     }
 
-    public void UpdateCraftingPanel(bool focusView = false)
+    public void UpdateCraftingPanel(bool focusView)
     {
         // The local player knows every recipe that makes an item.
         if (Player.m_localPlayer != null && ObjectDB.instance != null)
