@@ -25,7 +25,6 @@ namespace Example
 
         public BaseUnityPlugin Plugin { get; private set; }
         public ObjectDB ObjectDB { get; private set; }
-        public InventoryGui InventoryGui { get; private set; }
 
         /// <summary>
         /// BepInEx's chainloader: finds the [BepInPlugin] class in the mod's assembly and creates it on
@@ -114,8 +113,7 @@ namespace Example
                 Spawn(recipe.m_item.gameObject.name);
             }
             Create("Player").AddComponent<Player>();
-            InventoryGui = gameMain.AddComponent<InventoryGui>();
-            InventoryGui.Show();
+            gameMain.AddComponent<InventoryGui>().Show();
             MonoBehaviour.RunFrame();
         }
 
