@@ -159,8 +159,8 @@ namespace FurtherUpgrades
 
         /// <summary>
         /// Loads entries in the form "name:level", separated by commas. Any bad entry clears every
-        /// entry already loaded, so a config is taken whole or not at all. A repeated name throws
-        /// from Dictionary.Add.
+        /// entry already loaded, so a config is taken whole or not at all. A repeated name keeps
+        /// its last level.
         /// </summary>
         public static void LoadCustomStations()
         {
@@ -196,7 +196,7 @@ namespace FurtherUpgrades
                         return;
                     }
 
-                    CustomStations.Add(stationName, value);
+                    CustomStations[stationName] = value;
                 }
 
                 Jotunn.Logger.LogInfo("Custom Stations loaded successfully.");
@@ -205,7 +205,7 @@ namespace FurtherUpgrades
 
         /// <summary>
         /// Uses the same "name:maxQuality" format and all-or-nothing rule as LoadCustomStations. A
-        /// duplicate name throws here too.
+        /// duplicate name keeps its last level here too.
         /// </summary>
         public static void LoadCustomItemList()
         {
@@ -241,7 +241,7 @@ namespace FurtherUpgrades
                         return;
                     }
 
-                    CustomItems.Add(itemName, value);
+                    CustomItems[itemName] = value;
                 }
 
                 Jotunn.Logger.LogInfo("Custom Item List loaded successfully.");

@@ -58,7 +58,7 @@ namespace Tests
         [Fact]
         public void CustomItemListSetsMaxQualityByTokenOrPrefabName()
         {
-            using Game game = new Game("[Item Levels]", "Custom Item List = $item_sword_iron:12, Hammer:3");
+            using Game game = new Game("[Item Levels]", "Custom Item List = $item_sword_iron:12, Hammer:2, Hammer:3");
             Assert.Equal(12, game.MaxQuality("SwordIron"));
             Assert.Equal(3, game.MaxQuality("Hammer"));
         }

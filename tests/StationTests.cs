@@ -20,7 +20,7 @@ namespace Tests
         [Fact]
         public void CustomStationsCapByPrefabNamePrefixOrToken()
         {
-            using (Game game = new Game("[Station Requirements]", "Custom Stations = Fletcher:4"))
+            using (Game game = new Game("[Station Requirements]", "Custom Stations = Fletcher:6,Fletcher:4"))
             {
                 Assert.Equal(4, game.StationLevel("BowFineWood", 7));
             }
