@@ -1,8 +1,6 @@
 using BepInEx.Configuration;
-using System;
 using System.Linq;
 using UnityEngine;
-using ItemType = ItemDrop.ItemData.ItemType;
 
 
 namespace FurtherUpgrades
