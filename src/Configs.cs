@@ -283,8 +283,6 @@ namespace FurtherUpgrades
         /// </summary>
         static ConfigEntry<string> BindCoinCosts(ConfigFile config, string key, string description, string defaultValue, int order = 0)
         {
-            // A fresh attributes object per entry, since each coin list needs its own order value.
-            var attributes = SetOrder(order);
             return config.Bind("Upgrade Costs", GenerateConfigKey(key), defaultValue,
                 new ConfigDescription(description + "\n" +
                 "Requires Enable Coin Costs.\n" +
@@ -295,7 +293,7 @@ namespace FurtherUpgrades
                 "Enter 0 for no additional coin cost at any level.\n" +
                 "Leave a category list empty to use Global Coin Costs; leaving Global Coin Costs empty adds no coins unless a category list specifies them.\n" +
                 "Invalid input keeps the previous valid costs active.\n" +
-                "Changes apply without restarting.", null, attributes));
+                "Changes apply without restarting.", null, SetOrder(order)));
         }
 
         /// <summary>
