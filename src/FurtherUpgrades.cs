@@ -151,7 +151,7 @@ namespace FurtherUpgrades
             /// SlowUpdate reapplies the changes to items that spawned before ObjectDB was ready.
             /// UpdateItemData's name list keeps the recipe change to a single pass.
             /// </summary>
-            private static void Postfix(ref ItemDrop __instance)
+            private static void Postfix(ItemDrop __instance)
             {
                 ApplyItemCustomChanges(__instance);
             }
